@@ -40,7 +40,7 @@ namespace GoogleCloudStorage.CloudStorage
             try
             {
                 GoogleCredential cred = GoogleCredential.FromFile(SecretKey);
-                var storage = StorageClient.Create(cred);
+                var storage = new StorageClientBuilder { Credential = cred, EmulatorDetection = Google.Api.Gax.EmulatorDetection.EmulatorOrProduction }.Build();
 
                 string bucketName = Bucket;
                 var bucketvalue = await storage.GetBucketAsync(bucketName, null, cancellationToken);

@@ -4,7 +4,6 @@ using ORiN2.CAO.Provider.Utility;
 using ORiN2.ManagedCaoProvBase;
 using ORiN2.CAO.Provider;
 using CaoProvGoogleCloudStorage;
-using CaoProvGoogleCloudStorage.File;
 using CaoProvGoogleCloudStorage.CloudStorage;
 using System.IO;
 

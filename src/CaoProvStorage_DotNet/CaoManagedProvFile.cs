@@ -12,7 +12,6 @@ using ORiN2.ManagedCaoProvBase;
 
 using CaoProvGoogleCloudStorage;
 using CaoProvGoogleCloudStorage.CloudStorage;
-using CaoProvGoogleCloudStorage.Common;
 
 namespace GoogleCloudStorage
 {

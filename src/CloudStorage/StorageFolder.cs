@@ -18,9 +18,9 @@ namespace CaoProvGoogleCloudStorage.CloudStorage
         /// Initializes a new instance of the <see cref="StorageFolder"/> class.
         /// </summary>
         /// <param name="parent">The parent folder.</param>
-        /// <param name="currentfolder">The object storage meta-data of the object.</param>
+        /// <param name="storageObject">The object storage meta-data of the object.</param>
         /// <param name="objectKey">The folder name.</param>
-        internal StorageFolder(StorageFolder parent, Google.Apis.Storage.v1.Data.Object currentfolder, string objectKey = "") : base(parent, currentfolder, objectKey)
+        internal StorageFolder(StorageFolder parent, Google.Apis.Storage.v1.Data.Object storageObject, string objectKey = "") : base(parent, storageObject, objectKey)
         {
         }
 

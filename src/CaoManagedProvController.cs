@@ -474,7 +474,7 @@ namespace GoogleCloudStorage
                     fileFilter = oOpt["Filter"];
 					if (fileFilter != "*" && !string.IsNullOrEmpty(fileFilter))
 					{
-						fileFilter = System.IO.Path.IsPathRooted(fileFilter) ? fileFilter : fileFilter.Substring(1);
+						fileFilter = System.IO.Path.IsPathRooted(fileFilter) ? fileFilter.Substring(1) : fileFilter;
 					}
 				}
 				if (oOpt.ContainsKey("AllDirectorys") && !string.IsNullOrEmpty(oOpt["AllDirectorys"]))

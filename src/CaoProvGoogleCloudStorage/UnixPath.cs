@@ -64,7 +64,7 @@ namespace System.IO
 
         public static string DelEndSeparator(string path)
         {
-            return IsFolderString(path) ? path.Substring(0, path.Length - 1) : path;
+            return (IsFolderString(path) && path.Length > 1) ? path.Substring(0, path.Length - 1) : path;
         }
 
         /// <summary>

@@ -28,30 +28,13 @@ namespace ORiN2.ManagedCaoProvBase
         protected abstract void DisposeManagedObjects();
 
         protected abstract void DisposeUnmanagedObjects();
-
-        protected T AddChild<T>(T child, string bstrName, string bstrOption) where T : CaoManagedProvBase
-        {
-            child.Initialize(bstrName, bstrOption, this);
-            return child;
-        }
     }
 
-    public abstract class CaoManagedProvControllerBase : CaoManagedProvBase
+    /// <summary>
+    /// The engine-facing calls that the controller and the File object share.
+    /// </summary>
+    public abstract class CaoManagedProvFileHolderBase : CaoManagedProvBase
     {
-        public abstract int Attribute { get; }
-        public abstract string Help { get; }
-
-        public void Connect(string bstrName, string bstrOption)
-        {
-            Initialize(bstrName, bstrOption, null);
-            FinalConnect(bstrName, bstrOption);
-        }
-
-        public void Disconnect()
-        {
-            FinalDisconnect();
-        }
-
         public object Execute(string bstrCommand, object vntParam)
         {
             return FinalExecute(bstrCommand, vntParam);
@@ -67,9 +50,35 @@ namespace ORiN2.ManagedCaoProvBase
             return AddChild(CreateVariable(bstrName, bstrOption), bstrName, bstrOption);
         }
 
+        protected abstract object FinalExecute(string bstrCommand, object vntParam);
+        protected abstract CaoManagedProvFileBase CreateFile(string name, string option);
+        protected abstract CaoManagedProvVariableBase CreateVariable(string name, string option);
+
+        private T AddChild<T>(T child, string bstrName, string bstrOption) where T : CaoManagedProvBase
+        {
+            child.Initialize(bstrName, bstrOption, this);
+            return child;
+        }
+    }
+
+    public abstract class CaoManagedProvControllerBase : CaoManagedProvFileHolderBase
+    {
+        public abstract int Attribute { get; }
+        public abstract string Help { get; }
+
+        public void Connect(string bstrName, string bstrOption)
+        {
+            Initialize(bstrName, bstrOption, null);
+            FinalConnect(bstrName, bstrOption);
+        }
+
+        public void Disconnect()
+        {
+            FinalDisconnect();
+        }
+
         protected abstract void FinalConnect(string bstrName, string bstrOption);
         protected abstract void FinalDisconnect();
-        protected abstract object FinalExecute(string bstrCommand, object vntParam);
 
         public abstract object get_CommandNames(string bstrOption);
         public abstract object get_ExtensionNames(string bstrOption);
@@ -80,10 +89,8 @@ namespace ORiN2.ManagedCaoProvBase
 
         protected abstract CaoManagedProvCommandBase CreateCommand(string name, string option);
         protected abstract CaoManagedProvExtensionBase CreateExtension(string name, string option);
-        protected abstract CaoManagedProvFileBase CreateFile(string name, string option);
         protected abstract CaoManagedProvRobotBase CreateRobot(string name, string option);
         protected abstract CaoManagedProvTaskBase CreateTask(string name, string option);
-        protected abstract CaoManagedProvVariableBase CreateVariable(string name, string option);
     }
 
     public abstract class CaoManagedProvOutprocessControllerBase : CaoManagedProvControllerBase
@@ -106,7 +113,7 @@ namespace ORiN2.ManagedCaoProvBase
         }
     }
 
-    public abstract class CaoManagedProvFileBase : CaoManagedProvBase
+    public abstract class CaoManagedProvFileBase : CaoManagedProvFileHolderBase
     {
         public abstract int Attribute { get; }
         public abstract string Help { get; }
@@ -125,25 +132,6 @@ namespace ORiN2.ManagedCaoProvBase
         public abstract string Run(string bstrOption);
         public abstract object get_FileNames(string bstrOption);
         public abstract object get_VariableNames(string bstrOption);
-
-        public object Execute(string bstrCommand, object vntParam)
-        {
-            return FinalExecute(bstrCommand, vntParam);
-        }
-
-        public CaoManagedProvFileBase AddFile(string bstrName, string bstrOption)
-        {
-            return AddChild(CreateFile(bstrName, bstrOption), bstrName, bstrOption);
-        }
-
-        public CaoManagedProvVariableBase AddVariable(string bstrName, string bstrOption)
-        {
-            return AddChild(CreateVariable(bstrName, bstrOption), bstrName, bstrOption);
-        }
-
-        protected abstract object FinalExecute(string bstrCommand, object vntParam);
-        protected abstract CaoManagedProvFileBase CreateFile(string name, string option);
-        protected abstract CaoManagedProvVariableBase CreateVariable(string name, string option);
     }
 
     public abstract class CaoManagedProvVariableBase : CaoManagedProvBase

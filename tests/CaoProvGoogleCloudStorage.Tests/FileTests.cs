@@ -118,6 +118,8 @@ namespace CaoProvGoogleCloudStorage.Tests
             Assert.Equal(new[] { "a.txt", "c.bin" }, (string[])dir.get_FileNames(""));
             Assert.Equal(new[] { "a.txt" }, (string[])dir.get_FileNames("Filter=*.txt"));
             Assert.Equal(new[] { "a.txt", "c.bin", "sub/" }, (string[])dir.get_FileNames("Filter=*"));
+            Assert.Equal(new[] { "a.txt", "c.bin", "sub/", "sub/b.bin" }, (string[])dir.get_FileNames("AllDirectorys=*"));
+            Assert.Empty((string[])dir.get_VariableNames(""));
         }
 
         [Fact]

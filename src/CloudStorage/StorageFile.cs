@@ -81,7 +81,7 @@ namespace CaoProvGoogleCloudStorage.CloudStorage
         /// </summary>
         /// <param name="path">Destination path; a path ending with '/' is a folder to copy into.</param>
         /// <param name="overwrite">True if overwritten to copy destination; false otherwise.</param>
-        /// <exception cref="System.IO.IOException">The destination folder does not exist, or the destination file exists and overwrite is false.</exception>
+        /// <exception cref="System.IO.IOException">The destination folder does not exist, or the destination file exists and overwrite is false, or it is this file.</exception>
         public override void CopyTo(string path, bool overwrite)
         {
             if (string.IsNullOrEmpty(path))
@@ -109,6 +109,11 @@ namespace CaoProvGoogleCloudStorage.CloudStorage
             if (destObject != null && (!overwrite || FileSystemTypeUtility.IsDirectory(destObject.Type)))
             {
                 throw new IOException("File or directory with the same name already exists.");
+            }
+
+            if (destPath == this.FullName)
+            {
+                throw new IOException(string.Format("'{0}' and '{1}' are the same file.", this.FullName, destPath));
             }
 
             AccessStorage.CopyObjectAsync(this.FullName, destPath).Wait();

@@ -75,6 +75,7 @@ namespace CaoProvGoogleCloudStorage.Tests
         [Fact]
         public void MoveFilesAndFolders()
         {
+            Assert.Throws<IOException>(() => Open("/dir/a.txt").Move("a.txt", "Overwrite=true"));
             Open("/dir/a.txt").Move("/dir/sub/moved.txt", "");
             Open("/dir/sub").Move("/other", "");
 

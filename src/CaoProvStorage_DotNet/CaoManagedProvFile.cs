@@ -447,8 +447,8 @@ namespace GoogleCloudStorage
             // 生成フラグが立っておらず、ファイルが存在しない場合の処理
             if (!option.CreateFlag && this.CurrentObject == null)
             {
-                // ファイルタイプ不明で、待受指定時ファイル名がディレクトリの場合
-                if (option.FileType == FileSystemType.Unknown && option.FileName.IsFolderString())
+                // ファイルタイプ不明で、ファイル名がディレクトリを表していない場合
+                if (option.FileType == FileSystemType.Unknown && !option.FileName.IsFolderString())
                 {
                     option.FileName = option.FileName.AddEndSeparator();
 

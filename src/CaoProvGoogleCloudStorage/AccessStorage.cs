@@ -80,9 +80,9 @@ namespace GoogleCloudStorage.CloudStorage
                     objectUploded = await Control.UploadObjectAsync(Bucket, PrefixPath(cloudPath), storageType, fileStream, null, cancellationToken);
                 }
             }
-            catch
+            catch (Exception err)
             {
-
+                throw err;
             }
 
             return objectUploded;
@@ -100,9 +100,9 @@ namespace GoogleCloudStorage.CloudStorage
                     await Control.UploadObjectAsync(Bucket, PrefixPath(cloudPath), storageType, stream, null, cancellationToken);
                 }
             }
-            catch
+            catch (Exception err)
             {
-
+                throw err;
             }
         }
 
@@ -116,9 +116,9 @@ namespace GoogleCloudStorage.CloudStorage
                     await Control.UploadObjectAsync(Bucket, PrefixPath(cloudPath), storageType, stream, null, cancellationToken);
                 }
             }
-            catch
+            catch (Exception err)
             {
-
+                throw err;
             }
         }
 
@@ -163,6 +163,10 @@ namespace GoogleCloudStorage.CloudStorage
 
                 if (File.Exists(localPath))
                 {
+                    if (!bOverwrite)
+                    {
+                        return;
+                    }
                     File.Delete(localPath);
                 }
 
@@ -303,9 +307,9 @@ namespace GoogleCloudStorage.CloudStorage
                 // List all objects matching a prefix
                 returnObject = Control.ListObjects(Bucket, PrefixPath(cloudPath), listObjectsOptions);
             }
-            catch
+            catch (Exception err)
             {
-
+                throw err;
             }
 
             return returnObject;
@@ -359,11 +363,7 @@ namespace GoogleCloudStorage.CloudStorage
             {
                 return false;
             }
-            if (storageObject.ContentType == "text/plain")
-            {
-                return true;
-            }
-            return false;
+            return true;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -40,6 +41,10 @@ namespace CaoProvGoogleCloudStorage.Tests
             Assert.Equal("first", CloudText("/dir/a.txt"));
             Controller.Execute("Upload", new object[] { file, "/dir/", true });
             Assert.Equal("second", CloudText("/dir/a.txt"));
+
+            LocalFile("broken/ok.txt", "ok");
+            Process.Start("ln", "-s none " + Path.Combine(LocalDir, "broken", "gone.txt")).WaitForExit();
+            Assert.Throws<AggregateException>(() => Controller.Execute("Upload", new object[] { Path.Combine(LocalDir, "broken"), "/" }));
         }
 
         [Fact]

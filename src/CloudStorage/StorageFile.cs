@@ -179,11 +179,6 @@ namespace CaoProvGoogleCloudStorage.CloudStorage
         /// <param name="overwrite">True if overwritten to download destination; false otherwise.</param>
         public override void Download(string localPath, bool overwrite)
         {
-            if (File.Exists(localPath) && !(overwrite))
-            {
-                return;
-            }
-
             AccessStorage.DownloadObjectAsync(localPath, this.FullName, overwrite).Wait();
         }
 

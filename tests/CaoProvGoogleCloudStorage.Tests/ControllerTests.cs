@@ -56,6 +56,9 @@ namespace CaoProvGoogleCloudStorage.Tests
 
             Controller.Execute("Download", new object[] { "/up/sub/y.txt", Path.Combine(LocalDir, "y.txt") });
             Assert.Equal("y", File.ReadAllText(Path.Combine(LocalDir, "y.txt")));
+            File.WriteAllText(Path.Combine(LocalDir, "y.txt"), "local");
+            Controller.Execute("Download", new object[] { "/up/sub/y.txt", Path.Combine(LocalDir, "y.txt") });
+            Assert.Equal("local", File.ReadAllText(Path.Combine(LocalDir, "y.txt")));
 
             var target = Path.Combine(LocalDir, "down");
             Controller.Execute("Download", new object[] { "/up/", target });

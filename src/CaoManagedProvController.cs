@@ -203,7 +203,7 @@ namespace GoogleCloudStorage
             }
             catch (Exception ex)
             {
-                CloudStorage.AccessStorage.Destory();
+                CloudStorage.AccessStorage.Destroy();
                 throw ex;
             }
         }
@@ -224,7 +224,7 @@ namespace GoogleCloudStorage
 
         protected override void FinalDisconnect()
         {
-            CloudStorage.AccessStorage.Destory();
+            CloudStorage.AccessStorage.Destroy();
         }
 
         protected override void DisposeManagedObjects()
@@ -298,18 +298,18 @@ namespace GoogleCloudStorage
 
         private bool CheckGetDownloadParam(object data, out string localPath, out string cloudPath, out bool overwrite)
         {
-            object[] arguments = Common.ConverObjectToT<object[]>(data);
+            object[] arguments = Common.ConvertObjectToT<object[]>(data);
             if ((arguments.Length != 2) && (arguments.Length != 3))
             {
                 throw new System.IndexOutOfRangeException("Wrong number of arguments.");
             }
-            string path = Common.ConverObjectToT<string>(arguments[0]);
+            string path = Common.ConvertObjectToT<string>(arguments[0]);
             cloudPath = UnixPath.ArrangeCloudPath(path);
             if (String.IsNullOrEmpty(cloudPath))
             {
                 throw new System.ArgumentException(string.Format("This Parameter is required. Parameter Name={0}", "First argument."));
             }
-            localPath = Common.ConverObjectToT<string>(arguments[1]);
+            localPath = Common.ConvertObjectToT<string>(arguments[1]);
             if (String.IsNullOrEmpty(localPath))
             {
                 throw new System.ArgumentException(string.Format("This Parameter is required. Parameter Name={0}", "Second argument."));
@@ -368,12 +368,12 @@ namespace GoogleCloudStorage
 
         private bool CheckGetUploadParam(object data, out string localPath, out string cloudPath, out bool overwrite)
         {
-            object[] arguments = Common.ConverObjectToT<object[]>(data);
+            object[] arguments = Common.ConvertObjectToT<object[]>(data);
             if ((arguments.Length != 2) && (arguments.Length != 3))
             {
                 throw new System.IndexOutOfRangeException("Wrong number of arguments.");
             }
-            string path = Common.ConverObjectToT<string>(arguments[0]);
+            string path = Common.ConvertObjectToT<string>(arguments[0]);
             if (String.IsNullOrEmpty(path))
             {
                 throw new System.ArgumentException(string.Format("This Parameter is required. Parameter Name={0}", "First argument."));
@@ -383,7 +383,7 @@ namespace GoogleCloudStorage
             {
                 throw new System.IO.DirectoryNotFoundException("No such file or directory.");
             }
-            path = Common.ConverObjectToT<string>(arguments[1]);
+            path = Common.ConvertObjectToT<string>(arguments[1]);
             if (String.IsNullOrEmpty(path))
             {
                 throw new System.ArgumentException(string.Format("This Parameter is required. Parameter Name={0}", "Second argument."));

@@ -59,7 +59,7 @@ namespace GoogleCloudStorage.CloudStorage
         }
 
 
-        internal static void Destory()
+        internal static void Destroy()
         {
             if (Control != null)
             {
@@ -76,7 +76,7 @@ namespace GoogleCloudStorage.CloudStorage
             {
                 using (var fileStream = File.OpenRead(localPath))
                 {
-                    string storageType = CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.GetContextType(cloudPath);
+                    string storageType = CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.GetContentType(cloudPath);
                     objectUploded = await Control.UploadObjectAsync(Bucket, PrefixPath(cloudPath), storageType, fileStream, null, cancellationToken);
                 }
             }
@@ -96,7 +96,7 @@ namespace GoogleCloudStorage.CloudStorage
                 byte[] data = System.Text.Encoding.UTF8.GetBytes(value);
                 using (MemoryStream stream = new MemoryStream(data))
                 {
-                    string storageType = CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.GetContextType(cloudPath);
+                    string storageType = CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.GetContentType(cloudPath);
                     await Control.UploadObjectAsync(Bucket, PrefixPath(cloudPath), storageType, stream, null, cancellationToken);
                 }
             }
@@ -112,7 +112,7 @@ namespace GoogleCloudStorage.CloudStorage
             {
                 using (MemoryStream stream = new MemoryStream(value))
                 {
-                    string storageType = CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.GetContextType(cloudPath);
+                    string storageType = CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.GetContentType(cloudPath);
                     await Control.UploadObjectAsync(Bucket, PrefixPath(cloudPath), storageType, stream, null, cancellationToken);
                 }
             }
@@ -143,7 +143,7 @@ namespace GoogleCloudStorage.CloudStorage
             Google.Apis.Storage.v1.Data.Object objectUploded = null;
             try
             {
-                string objectContentType = CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.IsTypeText(cloudPath)? null : CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.GetContextType(cloudPath);
+                string objectContentType = CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.IsTypeText(cloudPath)? null : CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.GetContentType(cloudPath);
 
                 byte[] data = System.Text.Encoding.UTF8.GetBytes("");
                 objectUploded = await Control.UploadObjectAsync(Bucket, PrefixPath(cloudPath), objectContentType, new MemoryStream(data), null, cancellationToken);
@@ -319,7 +319,7 @@ namespace GoogleCloudStorage.CloudStorage
         {
             try
             {
-                string objectContentType = CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.GetContextType(cloudPath);
+                string objectContentType = CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.GetContentType(cloudPath);
 
                 // Delete the single object by name
                 await Control.DeleteObjectAsync(Bucket, PrefixPath(cloudPath), null, cancellationToken);

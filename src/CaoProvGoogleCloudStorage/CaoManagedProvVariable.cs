@@ -69,7 +69,7 @@ namespace GoogleCloudStorage
         {
             if (!string.IsNullOrEmpty(strPath))
             {
-                if (!UnixPath.IsIalidPathChar(strPath))
+                if (!UnixPath.IsValidPathChar(strPath))
                 {
                     throw new ArgumentException("Invalid file path is specified.");
                 }

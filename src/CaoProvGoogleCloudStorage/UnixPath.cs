@@ -80,7 +80,7 @@ namespace System.IO
             return path.IndexOfAny(InvalidChars) != -1 || path.Any(c => char.IsControl(c));
         }
 
-        public static bool IsIalidPathChar(string path)
+        public static bool IsValidPathChar(string path)
         {
             return !ContainInvalidChar(path);
         }

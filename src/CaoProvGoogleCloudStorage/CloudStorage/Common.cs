@@ -8,7 +8,7 @@ namespace CaoProvGoogleCloudStorage.CloudStorage
         /// <summary>
         /// Convert a parameter given by the CAO engine into T.
         /// </summary>
-        public static T ConverObjectToT<T>(object value)
+        public static T ConvertObjectToT<T>(object value)
         {
             if (value is T)
                 return (T)value;

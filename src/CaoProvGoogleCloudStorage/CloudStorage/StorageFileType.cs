@@ -13,7 +13,7 @@ namespace CaoProvGoogleCloudStorage.CloudStorage
             return string.Equals(Path.GetExtension(cloudPath), ".txt", StringComparison.OrdinalIgnoreCase);
         }
 
-        public static string GetContextType(string cloudPath)
+        public static string GetContentType(string cloudPath)
         {
             return IsTypeText(cloudPath) ? "text/plain" : "application/octet-stream";
         }

@@ -319,8 +319,6 @@ namespace GoogleCloudStorage.CloudStorage
         {
             try
             {
-                string objectContentType = CaoProvGoogleCloudStorage.CloudStorage.StorageFileType.GetContentType(cloudPath);
-
                 // Delete the single object by name
                 await Control.DeleteObjectAsync(Bucket, PrefixPath(cloudPath), null, cancellationToken);
             }

@@ -270,7 +270,6 @@ namespace GoogleCloudStorage
         private object GetUserVariableValue()
         {
             UserVariableInfo info = GetUserVariableInfo();
-            string value = info.Name.ToUpper();
             bool isThrow = false;
             object returnValue = null;
             switch (info.ParentObject)
@@ -315,7 +314,6 @@ namespace GoogleCloudStorage
         private void PutSystemVariableValue(object value)
         {
             SystemVariableInfo info = GetSystemVariableInfo();
-            string valueName = info.Name.ToUpper();
             bool isThrow = false;
             switch (info.ParentObject)
             {
@@ -358,7 +356,6 @@ namespace GoogleCloudStorage
         private void PutUserVariableValue(object value)
         {
             UserVariableInfo info = GetUserVariableInfo();
-            string valueName = info.Name.ToUpper();
             bool isThrow = false;
             switch (info.ParentObject)
             {

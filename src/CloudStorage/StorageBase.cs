@@ -37,7 +37,7 @@ namespace CaoProvGoogleCloudStorage.CloudStorage
 
 
 		public Google.Apis.Storage.v1.Data.Object CloudEntityObject { get; set; }
-		protected IStorage Root { get { return ParentObject.FullName == FullName ? (IStorage)this : ParentObject.Root; } }
+		protected IStorage Root { get { return ParentObject.FullName == FullName ? this : ParentObject.Root; } }
 		protected StorageBase ParentObject { get; private set; }
 
 		protected StorageBase(StorageFolder parent, Google.Apis.Storage.v1.Data.Object storageObject, string objectKey = "")

@@ -256,7 +256,7 @@ namespace CaoProvGoogleCloudStorage.CloudStorage
 
             if (this.FullName == UnixPath.AddEndSeparator(destPath))
             {
-                throw new IOException(string.Format("'{0}' and '{0}' are the same Directory.", this.FullName, destPath));
+                throw new IOException(string.Format("'{0}' and '{1}' are the same Directory.", this.FullName, destPath));
             }
 
             if (destPath.StartsWith(this.FullName))
@@ -836,6 +836,7 @@ namespace CaoProvGoogleCloudStorage.CloudStorage
                         if (r.IsMatch(childStorageObject.FullName))
                         {
                             yield return childStorageObject;
+                            break;
                         }
                     }
 

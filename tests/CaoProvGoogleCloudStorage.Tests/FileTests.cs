@@ -70,6 +70,7 @@ namespace CaoProvGoogleCloudStorage.Tests
             Open("/dir/sub").Copy("/copy", "Overwrite=false");
             Assert.Equal("alpha", Open("/copy/a.txt").Value);
             Assert.Equal(Encoding.UTF8.GetBytes("bb"), Open("/copy/b.bin").Value);
+            Assert.Equal("'/dir/sub/' and '/dir/sub' are the same Directory.", Assert.Throws<IOException>(() => Open("/dir/sub").Copy("/dir/sub", "")).Message);
         }
 
         [Fact]

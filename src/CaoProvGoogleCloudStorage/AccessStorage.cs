@@ -187,10 +187,9 @@ namespace GoogleCloudStorage.CloudStorage
             {
                 if (size == 0)
                 {
-                    Task<Google.Apis.Storage.v1.Data.Object> storageObj = GetObjectAsync(cloudPath, cancellationToken);
-                    storageObj.Wait();
+                    Google.Apis.Storage.v1.Data.Object storageObj = await GetObjectAsync(cloudPath, cancellationToken);
 
-                    size = (int)storageObj.Result.Size.Value;
+                    size = (int)storageObj.Size.Value;
                 }
 
                 using (MemoryStream stream = new MemoryStream(size))
@@ -215,10 +214,9 @@ namespace GoogleCloudStorage.CloudStorage
             {
                 if (size == 0)
                 {
-                    Task<Google.Apis.Storage.v1.Data.Object> storageObj = GetObjectAsync(cloudPath, cancellationToken);
-                    storageObj.Wait();
+                    Google.Apis.Storage.v1.Data.Object storageObj = await GetObjectAsync(cloudPath, cancellationToken);
 
-                    size = (int)storageObj.Result.Size.Value;
+                    size = (int)storageObj.Size.Value;
                 }
 
                 using (MemoryStream stream = new MemoryStream(size))

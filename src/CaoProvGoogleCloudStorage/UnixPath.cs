@@ -12,7 +12,7 @@ namespace System.IO
         /// <summary>
         /// Characters that a cloud file name may not hold, since it must also be a file name on the controller.
         /// </summary>
-        private static readonly char[] InvalidChars = "\"*:<>?|".ToCharArray();
+        private static readonly char[] InvalidChars = "\"*:<>?|\\".ToCharArray();
 
         public static string Combine(string path1, string path2)
         {

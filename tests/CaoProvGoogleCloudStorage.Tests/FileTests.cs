@@ -77,6 +77,7 @@ namespace CaoProvGoogleCloudStorage.Tests
         public void MoveFilesAndFolders()
         {
             Assert.Throws<IOException>(() => Open("/dir/a.txt").Move("a.txt", "Overwrite=true"));
+            Assert.Throws<IOException>(() => Open("/dir/a.txt").Move("/dir/a\\b.txt", ""));
             Open("/dir/a.txt").Move("/dir/sub/moved.txt", "");
             Open("/dir/sub").Move("/other", "");
 
